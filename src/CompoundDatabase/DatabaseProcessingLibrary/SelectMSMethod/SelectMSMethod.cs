@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using UtilityClassLibrary.Logger;
+using static UtilityClassLibrary.Logger;
 using CompoundDatabaseClassLibrary;
 
 namespace MSMethodClassLibrary

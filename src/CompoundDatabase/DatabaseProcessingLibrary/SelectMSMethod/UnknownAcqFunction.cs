@@ -1,6 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using MassSpectrometerLibrary;
+using MassSpectrometerClassLibrary;
 
 namespace MSMethodClassLibrary
 {

@@ -1,0 +1,116 @@
+using Npgsql;
+
+namespace CompoundDatabaseClassLibrary
+{
+    /// <summary>
+    /// The acquisition details IDs of a compound's five ions, 0 where a slot is empty
+    /// </summary>
+    public class IonDetailsDataRow : DataRow
+    {
+        public int AcquisitionDetails1 { get; set; }
+        public int AcquisitionDetails2 { get; set; }
+        public int AcquisitionDetails3 { get; set; }
+        public int AcquisitionDetails4 { get; set; }
+        public int AcquisitionDetails5 { get; set; }
+    }
+
+    /// <summary>
+    /// All ion details, keyed by ID
+    /// </summary>
+    public class IonDetailsDataSet : BaseDataSet
+    {
+        public IonDetailsDataRow this[int ionDetailsID]
+        {
+            get { return Dic[ionDetailsID] as IonDetailsDataRow; }
+        }
+
+        protected override string SelectCommand
+        {
+            get
+            {
+                return @"SELECT ID, COALESCE(AcquisitionDetails1, 0), COALESCE(AcquisitionDetails2, 0),
+                    COALESCE(AcquisitionDetails3, 0), COALESCE(AcquisitionDetails4, 0), COALESCE(AcquisitionDetails5, 0)
+                FROM IonDetails";
+            }
+        }
+
+        protected override DataRow ReadRow(NpgsqlDataReader reader)
+        {
+            return new IonDetailsDataRow
+            {
+                AcquisitionDetails1 = reader.GetInt32(1),
+                AcquisitionDetails2 = reader.GetInt32(2),
+                AcquisitionDetails3 = reader.GetInt32(3),
+                AcquisitionDetails4 = reader.GetInt32(4),
+                AcquisitionDetails5 = reader.GetInt32(5)
+            };
+        }
+    }
+
+    /// <summary>
+    /// One acquisition details row's masses
+    /// </summary>
+    public class MRMAcquisitionDetailsDataRow : DataRow
+    {
+        public double AcquisitionDetails_ParentMass { get; set; }
+        public double AcquisitionDetails_ProductMass { get; set; }
+    }
+
+    /// <summary>
+    /// The acquisition details row of one ID
+    /// </summary>
+    public class MRMAcquisitionDetailsDataSet : BaseDataSet
+    {
+        private int acquisitionDetailsID;
+
+        public MRMAcquisitionDetailsDataSet(int acquisitionDetailsID)
+        {
+            this.acquisitionDetailsID = acquisitionDetailsID;
+        }
+
+        protected override string SelectCommand
+        {
+            get { return "SELECT ID, ParentMass, ProductMass FROM AcquisitionDetails WHERE ID = @id"; }
+        }
+
+        protected override void AddParameters(NpgsqlCommand command)
+        {
+            command.Parameters.AddWithValue("id", acquisitionDetailsID);
+        }
+
+        protected override DataRow ReadRow(NpgsqlDataReader reader)
+        {
+            return new MRMAcquisitionDetailsDataRow
+            {
+                AcquisitionDetails_ParentMass = reader.GetDouble(1),
+                AcquisitionDetails_ProductMass = reader.GetDouble(2)
+            };
+        }
+    }
+
+    /// <summary>
+    /// A rule saying whether an ion is exported
+    /// </summary>
+    public class IonExportRule
+    {
+        public bool Export { get; set; } = true;
+
+        public bool IsRuleValid(float fValue)
+        {
+            return Export;
+        }
+    }
+
+    /// <summary>
+    /// Which of the five ions (AcquisitionDetails1 … 5) are exported; by default every one
+    /// </summary>
+    public class IonExportModeConfiguration
+    {
+        private IonExportRule[] rules = { new IonExportRule(), new IonExportRule(), new IonExportRule(), new IonExportRule(), new IonExportRule() };
+
+        public IonExportRule this[int ionIndex]
+        {
+            get { return rules[ionIndex]; }
+        }
+    }
+}
