@@ -51,11 +51,11 @@ namespace MSMethodClassLibrary
                         //Process Accumulative Retention Time
                         if (fAccumulativeRetentionTime == 0f)
                         {
-                            fAccumulativeRetentionTime = refCompRow.QuantitationDetails_RRT;
+                            fAccumulativeRetentionTime = compRow.QuantitationDetails_RRT;
                         }
                         else
                         {
-                            fAccumulativeRetentionTime = fAccumulativeRetentionTime * refCompRow.QuantitationDetails_RRT;
+                            fAccumulativeRetentionTime = fAccumulativeRetentionTime * compRow.QuantitationDetails_RRT;
                         }
                     
                         GetRetentionTime(refCompRow, ref quantitationDetail_IDS, ref fAccumulativeRetentionTime);
@@ -65,7 +65,7 @@ namespace MSMethodClassLibrary
                 }
                 else
                 {
-                    fAccumulativeRetentionTime = compRow.QuantitationDetails_RT;
+                    fAccumulativeRetentionTime = (fAccumulativeRetentionTime == 0f) ? compRow.QuantitationDetails_RT : fAccumulativeRetentionTime * compRow.QuantitationDetails_RT;
                     return compRow.QuantitationDetails_RT;
                 }
             }
