@@ -3,7 +3,7 @@
 # string in MSMETHOD_TEST_CONNECTION, runs the tests under Mono and Xvfb, and stops the server whatever the result.
 set -u
 cd "$(dirname "$0")"
-dotnet build tests/MSMethodClassLibrary.Tests.csproj || exit 1
+dotnet build tests/MSMethodClassLibrary.Tests.csproj && dotnet build examples/ExportMethod/ExportMethod.csproj || exit 1
 
 port=54329
 d=$(mktemp -d)
