@@ -184,10 +184,10 @@ using System.Runtime.InteropServices;
 			}
 		#endregion
 		#region pInvoke
-			[DllImport("ExportedAcquisitions.dll", EntryPoint="?CreateInstance@CExportedMRMAcquisitionFunction@@SAPAV1@PAVCQuadMRMAcqFunction@@@Z")]
+			[DllImport("ExportedAcquisitions.dll", EntryPoint="?CreateInstance@CExportedMRMAcquisitionFunction@@SAPAV1@PAVCQuadMRMAcqFunction@@@Z", CallingConvention=CallingConvention.Cdecl)]
 			public static extern IntPtr CreateInstance(IntPtr pFunc);
 
-			[DllImport("ExportedAcquisitions.dll", EntryPoint="?DestroyInstance@CExportedMRMAcquisitionFunction@@SAXPAV1@@Z")]
+			[DllImport("ExportedAcquisitions.dll", EntryPoint="?DestroyInstance@CExportedMRMAcquisitionFunction@@SAXPAV1@@Z", CallingConvention=CallingConvention.Cdecl)]
 			public static extern void DestroyInstance(IntPtr pThis);  
 
 			[DllImport("ExportedAcquisitions.dll", EntryPoint="?GetChannelDelay@CExportedMRMAcquisitionFunction@@QBENI@Z", CallingConvention=CallingConvention.ThisCall)]
@@ -230,32 +230,41 @@ using System.Runtime.InteropServices;
 		public static extern void SetChannelDwell(IntPtr pThis, uint iChannel, double dVal );
 
 		[DllImport("ExportedAcquisitions.dll", EntryPoint="?SetMRMCollisionEnergy@CExportedMRMAcquisitionFunction@@QAE_NIN@Z", CallingConvention=CallingConvention.ThisCall)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool SetMRMCollisionEnergy(IntPtr pThis, uint iChannel, double dVal);
 
 		[DllImport("ExportedAcquisitions.dll", EntryPoint="?SetMRMConeVoltage@CExportedMRMAcquisitionFunction@@QAE_NIN@Z", CallingConvention=CallingConvention.ThisCall)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool SetMRMConeVoltage(IntPtr pThis, uint iChannel, double dVal);
 
 		[DllImport("ExportedAcquisitions.dll", EntryPoint="?SetMRMDaughterMass@CExportedMRMAcquisitionFunction@@QAE_NIN@Z", CallingConvention=CallingConvention.ThisCall)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool SetMRMDaughterMass(IntPtr pThis, uint iChannel, double dVal);
 
 		[DllImport("ExportedAcquisitions.dll", EntryPoint="?SetMRMDaughterMass@CExportedMRMAcquisitionFunction@@QAE_NIH@Z", CallingConvention=CallingConvention.ThisCall)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool SetMRMDaughterMass(IntPtr pThis, uint iChannel, int iVal);
 
 		[DllImport("ExportedAcquisitions.dll", EntryPoint="?SetMRMParentMass@CExportedMRMAcquisitionFunction@@QAE_NIN@Z", CallingConvention=CallingConvention.ThisCall)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool SetMRMParentMass(IntPtr pThis, uint iChannel, double dVal);
 
 		[DllImport("ExportedAcquisitions.dll", EntryPoint="?SetMRMParentMass@CExportedMRMAcquisitionFunction@@QAE_NIH@Z", CallingConvention=CallingConvention.ThisCall)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool SetMRMParentMass(IntPtr pThis, uint iChannel, int iVal);
 
 		[DllImport("ExportedAcquisitions.dll", EntryPoint="?SetCompoundComment@CExportedMRMAcquisitionFunction@@QAE_NIPBD@Z", CallingConvention=CallingConvention.ThisCall)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool SetCompoundComment(IntPtr pThis, uint channel, 
 			string strText);
 
 		[DllImport("ExportedAcquisitions.dll", EntryPoint="?SetCompoundFormula@CExportedMRMAcquisitionFunction@@QAE_NIPBD@Z", CallingConvention=CallingConvention.ThisCall)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool SetCompoundFormula(IntPtr pThis, uint channel, 
 			string strText);
 
 		[DllImport("ExportedAcquisitions.dll", EntryPoint="?SetCompoundName@CExportedMRMAcquisitionFunction@@QAE_NIPBD@Z", CallingConvention=CallingConvention.ThisCall)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool SetCompoundName(IntPtr pThis, uint channel, 
 			string strText);
 
@@ -266,6 +275,7 @@ using System.Runtime.InteropServices;
 		public static extern void SetSpan(IntPtr pThis, double dVal);
 
 		[DllImport("ExportedAcquisitions.dll", EntryPoint="?AddChannel@CExportedMRMAcquisitionFunction@@QAE_NNNNNNNPBD00_N@Z", CallingConvention=CallingConvention.ThisCall)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool AddChannel(
 			IntPtr pThis, double dParentMass, double dDaughterMass, double dDwellTime, 
 			double dInterChannelDelay, double dConeVoltage, double dCollisionEnergy,

@@ -97,8 +97,9 @@ using System.Runtime.InteropServices;
 
 			public override bool SetConeVoltage(uint iChannel, double dVal)
 			{
-				return SetConeVoltage(ExportedAcqFunctionInstance,
+				SetConeVoltage(ExportedAcqFunctionInstance,
 					iChannel, dVal);
+				return true;
 			}
 
 			public override double GetConeVoltage(uint iChannel)
@@ -171,13 +172,14 @@ using System.Runtime.InteropServices;
 			#endregion
 
 		    #region pInvoke
-			[DllImport("ExportedAcquisitions.dll", EntryPoint="?CreateInstance@CExportedSIRAcquisitionFunction@@SAPAV1@PAVCQuadSIRAcqFunction@@@Z")]
+			[DllImport("ExportedAcquisitions.dll", EntryPoint="?CreateInstance@CExportedSIRAcquisitionFunction@@SAPAV1@PAVCQuadSIRAcqFunction@@@Z", CallingConvention=CallingConvention.Cdecl)]
 			public static extern IntPtr CreateInstance(IntPtr pFunc);
 
-			[DllImport("ExportedAcquisitions.dll", EntryPoint="?DestroyInstance@CExportedSIRAcquisitionFunction@@SAXPAV1@@Z")]
+			[DllImport("ExportedAcquisitions.dll", EntryPoint="?DestroyInstance@CExportedSIRAcquisitionFunction@@SAXPAV1@@Z", CallingConvention=CallingConvention.Cdecl)]
 			public static extern void DestroyInstance(IntPtr pThis);
 
 			[DllImport("ExportedAcquisitions.dll", EntryPoint="?SetSirMass@CExportedSIRAcquisitionFunction@@QAE_NIN@Z", CallingConvention=CallingConvention.ThisCall)]
+			[return: MarshalAs(UnmanagedType.I1)]
 			public static extern bool SetSirMass(IntPtr pThis, uint nIndex, double dMass);
 
 			[DllImport("ExportedAcquisitions.dll", EntryPoint="?GetChannelDelay@CExportedSIRAcquisitionFunction@@QBENI@Z", CallingConvention=CallingConvention.ThisCall)]
@@ -208,17 +210,20 @@ using System.Runtime.InteropServices;
 			public static extern void SetChannelDwell(IntPtr pThis, uint channel, double dwell_time);
 
 			[DllImport("ExportedAcquisitions.dll", EntryPoint="?SetConeVoltage@CExportedSIRAcquisitionFunction@@QAEXIN@Z", CallingConvention=CallingConvention.ThisCall)]
-			public static extern bool SetConeVoltage(IntPtr pThis, uint channel, double dConeVoltage);
+			public static extern void SetConeVoltage(IntPtr pThis, uint channel, double dConeVoltage);
 
 			[DllImport("ExportedAcquisitions.dll", EntryPoint="?SetCompoundComment@CExportedSIRAcquisitionFunction@@QAE_NIPBD@Z", CallingConvention=CallingConvention.ThisCall)]
+			[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool SetCompoundComment(IntPtr pThis, uint channel, 
 			string strText);
 
 			[DllImport("ExportedAcquisitions.dll", EntryPoint="?SetCompoundFormula@CExportedSIRAcquisitionFunction@@QAE_NIPBD@Z", CallingConvention=CallingConvention.ThisCall)]
+			[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool SetCompoundFormula(IntPtr pThis, uint channel, 
 			string strText);
 
 			[DllImport("ExportedAcquisitions.dll", EntryPoint="?SetCompoundName@CExportedSIRAcquisitionFunction@@QAE_NIPBD@Z", CallingConvention=CallingConvention.ThisCall)]
+			[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool SetCompoundName(IntPtr pThis, uint channel, 
 			string strText);
 
@@ -229,6 +234,7 @@ using System.Runtime.InteropServices;
 			public static extern void SetSpan(IntPtr pThis, double dVal);
 
 			[DllImport("ExportedAcquisitions.dll", EntryPoint="?AddChannel@CExportedSIRAcquisitionFunction@@QAE_NNNNNPBD00_N@Z", CallingConvention=CallingConvention.ThisCall)]
+			[return: MarshalAs(UnmanagedType.I1)]
 			public static extern bool AddChannel(
 				  IntPtr pThis, double dParentMass, double dDwellTime, 
 				 double dInterChannelDelay, double dConeVoltage,

@@ -16,23 +16,24 @@ namespace MSMethodClassLibrary
 
         #region P/Invokes
         // C interfaces
-        [DllImport(DLL_NAME, EntryPoint = "?CreateInstance@CExportedAcquisitionExperiment@@SAPAV1@H@Z")]
+        [DllImport(DLL_NAME, EntryPoint = "?CreateInstance@CExportedAcquisitionExperiment@@SAPAV1@H@Z", CallingConvention = CallingConvention.Cdecl)]
         public extern static IntPtr CreateInstance(int nInstrumentType);
 
-        [DllImport(DLL_NAME, EntryPoint = "?DestroyInstance@CExportedAcquisitionExperiment@@SAXPAV1@@Z")]
+        [DllImport(DLL_NAME, EntryPoint = "?DestroyInstance@CExportedAcquisitionExperiment@@SAXPAV1@@Z", CallingConvention = CallingConvention.Cdecl)]
         public extern static void DestroyInstance(IntPtr ptr);
 
         [DllImport(DLL_NAME, EntryPoint = "?GetExperiment@CExportedAcquisitionExperiment@@QAEPAVCAcquisitionExperiment@@XZ", CallingConvention = CallingConvention.ThisCall)]
         public extern static IntPtr GetExperiment(IntPtr pThis);
 
-        [DllImport(DLL_NAME, EntryPoint = "?CreateNewExperiment@CExportedAcquisitionExperiment@@AAEPAVCAcquisitionExperiment@@XZ")]
+        [DllImport(DLL_NAME, EntryPoint = "?CreateNewExperiment@CExportedAcquisitionExperiment@@AAEPAVCAcquisitionExperiment@@XZ", CallingConvention = CallingConvention.ThisCall)]
         public extern static IntPtr CreateNewExperiment(IntPtr pThis);
 
         [DllImport(DLL_NAME, EntryPoint = "?ConfigureDataFile@CExportedAcquisitionExperiment@@QAE_NPAVCGenDataFile@@H_N@Z", CallingConvention = CallingConvention.ThisCall)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static bool ConfigureDataFile(IntPtr ptr, IntPtr pDataFile, int nExperiment, bool bLockMass);
 
         [DllImport(DLL_NAME, EntryPoint = "?ConfigureDataFileAnalogs@CExportedAcquisitionExperiment@@QAEXPAVCGenDataFile@@H@Z", CallingConvention = CallingConvention.ThisCall)]
-        public extern static void ConfigureDataFileAnalogs(IntPtr ptr);
+        public extern static void ConfigureDataFileAnalogs(IntPtr ptr, IntPtr pDataFile, int nExperiment);
 
         [DllImport(DLL_NAME, EntryPoint = "?FlushData@CExportedAcquisitionExperiment@@QAEXPAVCGenDataFile@@@Z", CallingConvention = CallingConvention.ThisCall)]
         public extern static void FlushData(IntPtr ptr, IntPtr pDataFile);
@@ -65,7 +66,7 @@ namespace MSMethodClassLibrary
         public extern static int GetLaserType(IntPtr ptr);
 
         [DllImport(DLL_NAME, EntryPoint = "?GetPatternFilename@CExportedAcquisitionExperiment@@QAE?AVCString@@XZ", CallingConvention = CallingConvention.ThisCall)]
-        public extern static string GetPatternFilename(IntPtr ptr);
+        public extern static IntPtr GetPatternFilename(IntPtr ptr);
 
         [DllImport(DLL_NAME, EntryPoint = "?GetPeakParkingPortNumber@CExportedAcquisitionExperiment@@QAEHXZ", CallingConvention = CallingConvention.ThisCall)]
         public extern static int GetPeakParkingPortNumber(IntPtr ptr);
@@ -86,10 +87,10 @@ namespace MSMethodClassLibrary
         public extern static double GetSolventDelayMinTemp(IntPtr ptr);
 
         [DllImport(DLL_NAME, EntryPoint = "?GetSolventDelayTemp@CExportedAcquisitionExperiment@@QAEAANH@Z", CallingConvention = CallingConvention.ThisCall)]
-        public extern static double GetSolventDelayTemp(IntPtr ptr, int val);
+        public extern static IntPtr GetSolventDelayTemp(IntPtr ptr, int val);
 
         [DllImport(DLL_NAME, EntryPoint = "?GetSolventDelayTempLabel@CExportedAcquisitionExperiment@@QAEPBDXZ", CallingConvention = CallingConvention.ThisCall)]
-        public extern static char GetSolventDelayTempLabel(IntPtr ptr);
+        public extern static IntPtr GetSolventDelayTempLabel(IntPtr ptr);
 
         [DllImport(DLL_NAME, EntryPoint = "?GetUsePeakParking@CExportedAcquisitionExperiment@@QAEHXZ", CallingConvention = CallingConvention.ThisCall)]
         public extern static bool GetUsePeakParking(IntPtr ptr);
@@ -142,14 +143,14 @@ namespace MSMethodClassLibrary
         [DllImport(DLL_NAME, EntryPoint = "?Save@CExportedAcquisitionExperiment@@QAEHPBD@Z", CallingConvention = CallingConvention.ThisCall)]
         public extern static bool Save(IntPtr ptr, string strExperimentFile);
 
-        [DllImport(DLL_NAME, EntryPoint = "?Save@CExportedAcquisitionExperiment@@QAEHXZ", CallingConvention = CallingConvention.ThisCall)]
+        [DllImport(DLL_NAME, EntryPoint = "?SetAcquisitionType@CExportedAcquisitionExperiment@@QAEXH@Z", CallingConvention = CallingConvention.ThisCall)]
         public extern static void SetAcquisitionType(IntPtr ptr, int nType);
 
         [DllImport(DLL_NAME, EntryPoint = "?SetDivertValveControl@CExportedAcquisitionExperiment@@QAEXH@Z", CallingConvention = CallingConvention.ThisCall)]
-        public extern static void SetDivertValveControl(IntPtr ptr);
+        public extern static void SetDivertValveControl(IntPtr ptr, bool bDivertValveControl);
 
         [DllImport(DLL_NAME, EntryPoint = "?SetDynamicRange@CExportedAcquisitionExperiment@@QAEXH@Z", CallingConvention = CallingConvention.ThisCall)]
-        public extern static void SetDynamicRange(IntPtr ptr);
+        public extern static void SetDynamicRange(IntPtr ptr, bool bDynamicRange);
 
         [DllImport(DLL_NAME, EntryPoint = "?SetExperimentExtension@CAcquisitionExperiment@@QAEXV?$CountedPointer@VCExperimentExtension@@@@@Z", CallingConvention = CallingConvention.ThisCall)]
         public extern static void SetExperimentExtension(IntPtr ptr, IntPtr pExperimentExtension);
@@ -164,13 +165,13 @@ namespace MSMethodClassLibrary
         public extern static void SetLaserType(IntPtr ptr, int nType);
 
         [DllImport(DLL_NAME, EntryPoint = "?SetNegCalibrationAvailable@CExportedAcquisitionExperiment@@QAEXH@Z", CallingConvention = CallingConvention.ThisCall)]
-        public extern static void SetNegCalibrationAvailable(IntPtr ptr);
+        public extern static void SetNegCalibrationAvailable(IntPtr ptr, bool bNegCalibrationAvailable);
 
         [DllImport(DLL_NAME, EntryPoint = "?SetNegCalibrationEnabled@CExportedAcquisitionExperiment@@QAEXH@Z", CallingConvention = CallingConvention.ThisCall)]
         public extern static void SetNegCalibrationEnabled(IntPtr ptr, bool bNegCalibrationEnabled);
 
         [DllImport(DLL_NAME, EntryPoint = "?SetNegCalibrationFilename@CExportedAcquisitionExperiment@@QAEXABVCString@@@Z", CallingConvention = CallingConvention.ThisCall)]
-        public extern static void SetNegCalibrationFilename(IntPtr ptr);
+        public extern static void SetNegCalibrationFilename(IntPtr ptr, string sFileName);
 
         [DllImport(DLL_NAME, EntryPoint = "?SetPatternFilename@CExportedAcquisitionExperiment@@QAEXVCString@@@Z", CallingConvention = CallingConvention.ThisCall)]
         public extern static void SetPatternFilename(IntPtr ptr, string sFileName);
@@ -194,6 +195,7 @@ namespace MSMethodClassLibrary
         public extern static void SetWMode(IntPtr ptr, bool bWMode);
 
         [DllImport(DLL_NAME, EntryPoint = "?SolventDelayTempSupported@CExportedAcquisitionExperiment@@QAE_NXZ", CallingConvention = CallingConvention.ThisCall)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static bool SolventDelayTempSupported(IntPtr ptr);
 
         [DllImport(DLL_NAME, EntryPoint = "?StoreAnalogScan@CExportedAcquisitionExperiment@@QAEXPAVCGenDataFile@@@Z", CallingConvention = CallingConvention.ThisCall)]
@@ -212,13 +214,13 @@ namespace MSMethodClassLibrary
         public extern static int GetReferenceCentroidAverage(IntPtr ptr);
 
         [DllImport(DLL_NAME, EntryPoint = "?GetReferenceCollisionEnergy@CExportedAcquisitionExperiment@@QBENXZ", CallingConvention = CallingConvention.ThisCall)]
-        public extern static void GetReferenceCollisionEnergy(IntPtr ptr);
+        public extern static double GetReferenceCollisionEnergy(IntPtr ptr);
 
         [DllImport(DLL_NAME, EntryPoint = "?GetReferenceRepeatFrequency@CExportedAcquisitionExperiment@@QAENXZ", CallingConvention = CallingConvention.ThisCall)]
         public extern static double GetReferenceRepeatFrequency(IntPtr ptr);
 
         [DllImport(DLL_NAME, EntryPoint = "?GetReferenceScanFreq@CExportedAcquisitionExperiment@@QAEKXZ", CallingConvention = CallingConvention.ThisCall)]
-        public extern static ulong GetReferenceScanFreq(IntPtr ptr);
+        public extern static uint GetReferenceScanFreq(IntPtr ptr);
 
         [DllImport(DLL_NAME, EntryPoint = "?GetReferenceScanTime@CExportedAcquisitionExperiment@@QAENXZ", CallingConvention = CallingConvention.ThisCall)]
         public extern static double GetReferenceScanTime(IntPtr ptr);
@@ -227,22 +229,22 @@ namespace MSMethodClassLibrary
         public extern static double GetReferenceSetMass(IntPtr ptr);
 
         [DllImport(DLL_NAME, EntryPoint = "?SetReferenceCentroidAverage@CExportedAcquisitionExperiment@@QAEXH@Z", CallingConvention = CallingConvention.ThisCall)]
-        public extern static void SetReferenceCentroidAverage(IntPtr ptr);
+        public extern static void SetReferenceCentroidAverage(IntPtr ptr, int nCentroidAverage);
 
         [DllImport(DLL_NAME, EntryPoint = "?SetReferenceCollisionEnergy@CExportedAcquisitionExperiment@@QAEXN@Z", CallingConvention = CallingConvention.ThisCall)]
-        public extern static void SetReferenceCollisionEnergy(IntPtr ptr);
+        public extern static void SetReferenceCollisionEnergy(IntPtr ptr, double dCollisionEnergy);
 
         [DllImport(DLL_NAME, EntryPoint = "?SetReferenceConeVoltage@CExportedAcquisitionExperiment@@QAEXN@Z", CallingConvention = CallingConvention.ThisCall)]
-        public extern static void SetReferenceConeVoltage(IntPtr ptr);
+        public extern static void SetReferenceConeVoltage(IntPtr ptr, double dConeVoltage);
 
         [DllImport(DLL_NAME, EntryPoint = "?SetReferenceRepeatFrequency@CExportedAcquisitionExperiment@@QAEXN@Z", CallingConvention = CallingConvention.ThisCall)]
-        public extern static void SetReferenceRepeatFrequency(IntPtr ptr);
+        public extern static void SetReferenceRepeatFrequency(IntPtr ptr, double dRepeatFrequency);
 
         [DllImport(DLL_NAME, EntryPoint = "?SetReferenceScanTime@CExportedAcquisitionExperiment@@QAEXN@Z", CallingConvention = CallingConvention.ThisCall)]
-        public extern static void SetReferenceScanTime(IntPtr ptr);
+        public extern static void SetReferenceScanTime(IntPtr ptr, double dScanTime);
 
         [DllImport(DLL_NAME, EntryPoint = "?SetReferenceSetMass@CExportedAcquisitionExperiment@@QAEXN@Z", CallingConvention = CallingConvention.ThisCall)]
-        public extern static void SetReferenceSetMass(IntPtr ptr);
+        public extern static void SetReferenceSetMass(IntPtr ptr, double dSetMass);
 
         [DllImport(DLL_NAME, EntryPoint = "?SetSolventDelayTemp@CExportedAcquisitionExperiment@@QAEXHN@Z", CallingConvention = CallingConvention.ThisCall)]
         public extern static void SetSolventDelayTemp(IntPtr ptr, int i, double fSolventDelayTemp);
@@ -292,7 +294,7 @@ namespace MSMethodClassLibrary
         public extern static double GetMaximumMass(IntPtr ptr);
 
         [DllImport(DLL_NAME, EntryPoint = "?GetExperimentParamStrings@CExportedAcquisitionExperiment@@QAEPAV?$CArray@VCString@@V1@@@D@Z", CallingConvention = CallingConvention.ThisCall)]
-        public extern static IntPtr GetExperimentParamStrings(char delim);
+        public extern static IntPtr GetExperimentParamStrings(IntPtr ptr, char delim);
 
         [DllImport(DLL_NAME, EntryPoint = "?GetNegCalibrationFilename@CExportedAcquisitionExperiment@@QBEABVCString@@XZ", CallingConvention = CallingConvention.ThisCall)]
         public extern static IntPtr GetNegCalibrationFilename(IntPtr ptr);

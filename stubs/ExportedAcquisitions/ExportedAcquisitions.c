@@ -14,6 +14,7 @@
  * "Channel <parent mass> <daughter mass> <dwell> <inter-channel delay> <cone voltage> <collision energy> <auto dwell>"
  * adds a channel to the function, and CompoundName, CompoundFormula and CompoundComment set that channel's texts.
  */
+#include <stdbool.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -153,17 +154,17 @@ int function_get_ion_mode(Function *f) { return f->ionMode; }
 int function_get_polarity(Function *f) { return f->polarity; }
 double function_get_span(Function *f) { return f->span; }
 int function_get_pic_scan_channel(Function *f) { return f->picScanChannel; }
-double function_set_start_time(Function *f, double value) { return f->startTime = value; }
-double function_set_end_time(Function *f, double value) { return f->endTime = value; }
-double function_set_scan_time(Function *f, double value) { return f->scanTime = value; }
-double function_set_start_mass(Function *f, double value) { return f->startMass = value; }
-double function_set_end_mass(Function *f, double value) { return f->endMass = value; }
+void function_set_start_time(Function *f, double value) { f->startTime = value; }
+void function_set_end_time(Function *f, double value) { f->endTime = value; }
+void function_set_scan_time(Function *f, double value) { f->scanTime = value; }
+void function_set_start_mass(Function *f, double value) { f->startMass = value; }
+void function_set_end_mass(Function *f, double value) { f->endMass = value; }
 void function_set_ion_mode(Function *f, int value) { f->ionMode = value; }
 void function_set_polarity(Function *f, int value) { f->polarity = value; }
 void function_set_span(Function *f, double value) { f->span = value; }
 void function_set_pic_scan_channel(Function *f, int value) { f->picScanChannel = value; }
 
-int function_add_mrm_channel(Function *f, double parentMass, double daughterMass, double dwell, double delay,
+bool function_add_mrm_channel(Function *f, double parentMass, double daughterMass, double dwell, double delay,
 	double coneVoltage, double collisionEnergy, const char *name, const char *formula, const char *comment, int autoDwell)
 {
 	Channel *c = append_channel(f);
@@ -177,10 +178,10 @@ int function_add_mrm_channel(Function *f, double parentMass, double daughterMass
 	c->name = copy_text(name);
 	c->formula = copy_text(formula);
 	c->comment = copy_text(comment);
-	return 1;
+	return true;
 }
 
-int function_add_sir_channel(Function *f, double parentMass, double dwell, double delay, double coneVoltage,
+bool function_add_sir_channel(Function *f, double parentMass, double dwell, double delay, double coneVoltage,
 	const char *name, const char *formula, const char *comment, int autoDwell)
 {
 	return function_add_mrm_channel(f, parentMass, 0, dwell, delay, coneVoltage, 0, name, formula, comment, autoDwell);
@@ -201,10 +202,10 @@ void function_remove_all_channels(Function *f)
 /* Channel */
 #define CHANNEL_NUMBER(field) \
 	double channel_get_##field(Function *f, unsigned n) { Channel *c = channel_at(f, n); return c ? c->field : 0; } \
-	int channel_set_##field(Function *f, unsigned n, double value) { Channel *c = channel_at(f, n); if (c) c->field = value; return c != NULL; }
+	bool channel_set_##field(Function *f, unsigned n, double value) { Channel *c = channel_at(f, n); if (c) c->field = value; return c != NULL; }
 #define CHANNEL_TEXT(field) \
 	char *channel_get_##field(Function *f, unsigned n) { Channel *c = channel_at(f, n); return copy_text(c ? c->field : ""); } \
-	int channel_set_##field(Function *f, unsigned n, const char *value) \
+	bool channel_set_##field(Function *f, unsigned n, const char *value) \
 	{ Channel *c = channel_at(f, n); if (c) { free(c->field); c->field = copy_text(value); } return c != NULL; }
 
 CHANNEL_NUMBER(parentMass)
@@ -216,6 +217,9 @@ CHANNEL_NUMBER(collisionEnergy)
 CHANNEL_TEXT(name)
 CHANNEL_TEXT(formula)
 CHANNEL_TEXT(comment)
+
+/* the SIR function's cone voltage setter answers nothing */
+void channel_set_sir_coneVoltage(Function *f, unsigned n, double value) { channel_set_coneVoltage(f, n, value); }
 
 int channel_get_autoDwell(Function *f, unsigned n) { Channel *c = channel_at(f, n); return c ? c->autoDwell : 0; }
 void channel_set_autoDwell(Function *f, unsigned n, int value) { Channel *c = channel_at(f, n); if (c) c->autoDwell = value != 0; }

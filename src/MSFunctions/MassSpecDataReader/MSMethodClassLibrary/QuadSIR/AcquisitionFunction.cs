@@ -298,10 +298,10 @@ namespace MSMethodClassLibrary
         /// Base C/C++ DLL Methods are below for access to the
         /// private member functions of the base class
         /// </summary>
-        [System.Runtime.InteropServices.DllImport(DLL_NAME, EntryPoint = "?CreateInstance@CExportedAcquisitionFunction@@SAPAV1@PAVCAcquisitionFunction@@@Z")]
+        [System.Runtime.InteropServices.DllImport(DLL_NAME, EntryPoint = "?CreateInstance@CExportedAcquisitionFunction@@SAPAV1@PAVCAcquisitionFunction@@@Z", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
         public static extern System.IntPtr CreateInstance(System.IntPtr pFunc);
 
-        [System.Runtime.InteropServices.DllImport(DLL_NAME, EntryPoint = "?DestroyInstance@CExportedAcquisitionFunction@@SAXPAV1@@Z")]
+        [System.Runtime.InteropServices.DllImport(DLL_NAME, EntryPoint = "?DestroyInstance@CExportedAcquisitionFunction@@SAXPAV1@@Z", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
         public static extern void DestroyInstance(System.IntPtr pThis);
 
         [System.Runtime.InteropServices.DllImport(DLL_NAME, EntryPoint = "?SetAcquisitionFunction@CExportedAcquisitionFunction@@QAEXPAVCAcquisitionFunction@@@Z", CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
@@ -314,6 +314,7 @@ namespace MSMethodClassLibrary
         public static extern System.IntPtr CreateFunction(System.IntPtr pThis, MassSpectrometerClassLibrary.MSDefinitions.FunctionType ftType);
 
         [System.Runtime.InteropServices.DllImport(DLL_NAME, EntryPoint = "?CopyFunction@CExportedAcquisitionFunction@@QAE_NPBVCAcquisitionFunction@@@Z", CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.I1)]
         public static extern bool CopyFunction(System.IntPtr pThis, System.IntPtr pFunction);
 
         [System.Runtime.InteropServices.DllImport(DLL_NAME, EntryPoint = "?Describe@CExportedAcquisitionFunction@@QAE?AVCString@@XZ", CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
@@ -354,10 +355,11 @@ namespace MSMethodClassLibrary
         public static extern int GetLaserType(System.IntPtr pThis);
 
         [System.Runtime.InteropServices.DllImport(DLL_NAME, EntryPoint = "?GetLockMassFunction@CExportedAcquisitionFunction@@QAE_NXZ", CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.I1)]
         public static extern bool GetLockMassFunction(System.IntPtr pThis);
 
         [System.Runtime.InteropServices.DllImport(DLL_NAME, EntryPoint = "?GetPatternFilename@CExportedAcquisitionFunction@@QAE?AVCString@@XZ", CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
-        public static extern string GetPatternFilename(System.IntPtr pThis);
+        public static extern System.IntPtr GetPatternFilename(System.IntPtr pThis);
 
         [System.Runtime.InteropServices.DllImport(DLL_NAME, EntryPoint = "?GetPeakParkingPortNumber@CExportedAcquisitionFunction@@QAEHXZ", CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
         public static extern int GetPeakParkingPortNumber(System.IntPtr pThis);
@@ -372,7 +374,7 @@ namespace MSMethodClassLibrary
         public static extern MassSpectrometerClassLibrary.MSDefinitions.Polarity GetPolarity(System.IntPtr pThis);
 
         [System.Runtime.InteropServices.DllImport(DLL_NAME, EntryPoint = "?GetProbeRampMethod@CExportedAcquisitionFunction@@QAE?AVCString@@XZ", CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
-        public static extern string GetProbeRampMethod(System.IntPtr pThis);
+        public static extern System.IntPtr GetProbeRampMethod(System.IntPtr pThis);
 
         [System.Runtime.InteropServices.DllImport(DLL_NAME, EntryPoint = "?GetReferenceCentroidAverage@CExportedAcquisitionFunction@@QAEHXZ", CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
         public static extern int GetReferenceCentroidAverage(System.IntPtr pThis);
@@ -405,6 +407,7 @@ namespace MSMethodClassLibrary
         public static extern bool GetUsePeakParking(System.IntPtr pThis);
 
         [System.Runtime.InteropServices.DllImport(DLL_NAME, EntryPoint = "?HasMultipleChannels@CExportedAcquisitionFunction@@QBE_NXZ", CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.I1)]
         public static extern bool HasMultipleChannels(System.IntPtr pThis);
 
         [System.Runtime.InteropServices.DllImport(DLL_NAME, EntryPoint = "?Initialise@CExportedAcquisitionFunction@@QAEHXZ", CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
@@ -420,7 +423,7 @@ namespace MSMethodClassLibrary
         public static extern bool Save(System.IntPtr pThis, ref string strFileName, uint nFunctionNumber);
 
         [System.Runtime.InteropServices.DllImport(DLL_NAME, EntryPoint = "?SetAcquisitionType@CExportedAcquisitionFunction@@QAEXH@Z", CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
-        public static extern void SetAcquisitionType(System.IntPtr pThis);
+        public static extern void SetAcquisitionType(System.IntPtr pThis, int val);
 
         [System.Runtime.InteropServices.DllImport(DLL_NAME, EntryPoint = "?SetChannelDelay@CExportedAcquisitionFunction@@QAEXIN@Z", CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
         public static extern void SetChannelDelay(System.IntPtr pThis, uint channel, double channel_delay);
@@ -438,7 +441,7 @@ namespace MSMethodClassLibrary
         public static extern void SetEndTime(System.IntPtr pThis, double dEndTime);
 
         [System.Runtime.InteropServices.DllImport(DLL_NAME, EntryPoint = "?SetFiringRate@CExportedAcquisitionFunction@@QAEXH@Z", CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
-        public static extern void SetFiringRate(System.IntPtr pThis);
+        public static extern void SetFiringRate(System.IntPtr pThis, int val);
 
         [System.Runtime.InteropServices.DllImport(DLL_NAME, EntryPoint = "?SetFunctionExtension@CExportedAcquisitionFunction@@QAEXV?$CountedPointer@VCFunctionExtension@@@@@Z", CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
         public static extern void SetFunctionExtension(System.IntPtr pThis, System.IntPtr pFunctionExtension);
@@ -499,10 +502,10 @@ namespace MSMethodClassLibrary
         public static extern void SetReferenceSetMass(System.IntPtr pThis, double val);
 
         [System.Runtime.InteropServices.DllImport(DLL_NAME, EntryPoint = "?SetScanTime@CExportedAcquisitionFunction@@QAEXN@Z", CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
-        public static extern double SetScanTime(System.IntPtr pThis, double scan_time);
+        public static extern void SetScanTime(System.IntPtr pThis, double scan_time);
 
         [System.Runtime.InteropServices.DllImport(DLL_NAME, EntryPoint = "?SetStartMass@CExportedAcquisitionFunction@@QAEXN@Z", CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
-        public static extern double SetStartMass(System.IntPtr pThis, double dStartMass);
+        public static extern void SetStartMass(System.IntPtr pThis, double dStartMass);
 
         [System.Runtime.InteropServices.DllImport(DLL_NAME, EntryPoint = "?SetStartTime@CExportedAcquisitionFunction@@QAEXN@Z", CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
         public static extern void SetStartTime(System.IntPtr pThis, double dStartTime);
@@ -511,12 +514,13 @@ namespace MSMethodClassLibrary
         public static extern void SetUsePeakParking(System.IntPtr pThis, bool val);
 
         [System.Runtime.InteropServices.DllImport(DLL_NAME, EntryPoint = "?SetUseProbeRampMethod@CExportedAcquisitionFunction@@QAEXH@Z", CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
-        public static extern void SetUseProbeRampMethod(System.IntPtr pThis);
+        public static extern void SetUseProbeRampMethod(System.IntPtr pThis, int val);
 
         [System.Runtime.InteropServices.DllImport(DLL_NAME, EntryPoint = "?Setup@CExportedAcquisitionFunction@@QAEHPAVCWnd@@@Z", CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
         public static extern bool Setup(System.IntPtr pThis, System.IntPtr pwndParentWnd);
 
         [System.Runtime.InteropServices.DllImport(DLL_NAME, EntryPoint = "?UpdateMassLynx@CExportedAcquisitionFunction@@QBE_NXZ", CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.I1)]
         public static extern bool UpdateMassLynx(System.IntPtr pThis);
 
         [System.Runtime.InteropServices.DllImport(DLL_NAME, EntryPoint = "?UseProbeRampMethod@CExportedAcquisitionFunction@@QAEHXZ", CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
