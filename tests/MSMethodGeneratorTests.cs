@@ -10,17 +10,18 @@ namespace MSMethodClassLibrary.Tests
     public class MSMethodGeneratorTests
     {
         // Analysis 1: Alpha (ES+, MRM ions 1 and 2, RT 1.5, method 7), Beta (APCI-, MRM ion 1, RRT 1.5 to Alpha, method 8),
-        // Gamma (ES+, SIR, RT 4). Analysis 2: Delta, whose masses are out of the instrument's range.
+        // Gamma (ES+, SIR, RT 4). Analysis 2: Delta, whose masses are out of the instrument's range. Analysis 3: Epsilon, whose
+        // collision energy is under the lowest mass and whose cone voltage is over the instrument's range.
         const string Data = @"
             INSERT INTO IonMode VALUES (1, 'ES+', 0, 0), (2, 'APCI-', 1, 1);
             INSERT INTO Compound VALUES (1, 'Alpha', 'C6H6', '78.05', 'benzene'), (2, 'Beta', 'C2H6O', '', ''), (3, 'Gamma', '', '', ''),
-                (4, 'Delta', '', '', '');
+                (4, 'Delta', '', '', ''), (5, 'Epsilon', '', '', '');
             INSERT INTO AcquisitionDetails VALUES (11, 100.5, 50.25, 20, 30), (12, 100.5, 60, 25, 35), (13, 200, 80, 15, 20),
-                (14, 300, 0, 0, 40), (15, 2500, 2, 20, 30), (16, 1, 2100, 20, 30);
+                (14, 300, 0, 0, 40), (15, 2500, 2, 20, 30), (16, 1, 2100, 20, 30), (17, 100, 50, 2, 200);
             INSERT INTO IonDetails VALUES (21, 1, 'PosMRM', 11, 12, NULL, NULL, NULL), (22, 2, 'PosMRM', 13, NULL, NULL, NULL, NULL),
-                (23, 1, 'PosSIR', 14, NULL, NULL, NULL, NULL), (24, 1, 'PosMRM', 15, 16, NULL, NULL, NULL);
+                (23, 1, 'PosSIR', 14, NULL, NULL, NULL, NULL), (24, 1, 'PosMRM', 15, 16, NULL, NULL, NULL), (25, 1, 'PosMRM', 17, NULL, NULL, NULL, NULL);
             INSERT INTO QuantitationDetails VALUES (31, 1, 7, 1, 21, 1.5, false, 0, NULL), (32, 1, 8, 2, 22, 0, true, 1.5, 31),
-                (33, 1, 0, 3, 23, 4, false, 0, NULL), (34, 2, 0, 4, 24, 1, false, 0, NULL);";
+                (33, 1, 0, 3, 23, 4, false, 0, NULL), (34, 2, 0, 4, 24, 1, false, 0, NULL), (35, 3, 0, 5, 25, 1, false, 0, NULL);";
 
         const string MRMTemplate = "Function 0\nFunction 2\nStartTime 1\nEndTime 5\nStartMass 1\nEndMass 3000\nSpan 0.2\nPICScanChannel 1\n"
             + "Channel 100 50 0.025 0.005 30 20 1\nCompoundName Template\n";
@@ -165,7 +166,7 @@ namespace MSMethodClassLibrary.Tests
         }
 
         [Fact]
-        public void CheckCompositeDataRangesFlagsMassesOutsideTheInstrumentsRange()
+        public void CheckCompositeDataRangesFlagsValuesOutsideTheInstrumentsRanges()
         {
             CompoundDatabase db = TestDatabase.Create(Data);
             MSInstrument unknown = TestMethods.Instrument();
@@ -176,6 +177,7 @@ namespace MSMethodClassLibrary.Tests
                 | MSMethodGenerator.RANGE_STATE.MASS_MAX_PRODUCT_VALUE | MSMethodGenerator.RANGE_STATE.MASS_MIN_PRODUCT_VALUE),
                 CheckRanges(db, 2, TestMethods.Instrument()));
             Assert.Equal(0, CheckRanges(db, 2, unknown));
+            Assert.Equal((int)MSMethodGenerator.RANGE_STATE.CV_MAX_VALUE, CheckRanges(db, 3, TestMethods.Instrument()));
         }
 
         static int CheckRanges(CompoundDatabase db, int analysisID, MSInstrument instrument)

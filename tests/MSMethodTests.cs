@@ -173,11 +173,12 @@ CompoundName Gamma, with a comma
         }
 
         [Fact]
-        public void SavingWithoutAnExtensionOrToAMissingFolderFailsAndSaysSo()
+        public void SavingWithoutTheExpExtensionOrToAMissingFolderFailsAndSaysSo()
         {
             MSMethod method = TestMethods.Load(TestMethods.Template);
             Assert.False(method.SaveMethodFile(Path.Combine(Path.GetTempPath(), "no-extension")));
             Assert.Contains("The MS method file name needs the .exp extension.", method.StatusReport);
+            Assert.False(method.SaveMethodFile(Path.Combine(Path.GetTempPath(), System.Guid.NewGuid().ToString("N") + ".txt")));
 
             string missingFolder = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid().ToString("N"));
             Assert.False(method.SaveMethodFile(Path.Combine(missingFolder, "method.exp")));

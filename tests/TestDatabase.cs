@@ -78,7 +78,7 @@ EndTime 10
         }
 
         /// <summary>
-        /// A triple quadrupole, 5 to 2000 Da, inter-channel delay from 0.003 s, in ES+
+        /// A triple quadrupole, 5 to 2000 Da, inter-channel delay from 0.003 s, collision energy 1 to 100, cone voltage 2 to 150, in ES+
         /// </summary>
         public static MassSpectrometerClassLibrary.MSInstrument Instrument()
         {
@@ -86,6 +86,8 @@ EndTime 10
             instrument.InstrumentType = MassSpectrometerClassLibrary.MassLynxInstrumentType.TripleQuadrupole;
             instrument.Config.MassValue = new MassSpectrometerClassLibrary.MSDefinitions.LimitProperty(5, 2000);
             instrument.Config.InterChannelDelay = new MassSpectrometerClassLibrary.MSDefinitions.LimitProperty(0.003, 0.1);
+            instrument.Config.CollisionEnergy = new MassSpectrometerClassLibrary.MSDefinitions.LimitProperty(1, 100);
+            instrument.Config.ConeVoltage = new MassSpectrometerClassLibrary.MSDefinitions.LimitProperty(2, 150);
             instrument.FunctionTypes.Add(MassSpectrometerClassLibrary.MSDefinitions.FunctionType.QSIR);
             instrument.FunctionTypes.Add(MassSpectrometerClassLibrary.MSDefinitions.FunctionType.QMRM);
             instrument.IonModes.CurrentIonMode = new MassSpectrometerClassLibrary.IonModeData(

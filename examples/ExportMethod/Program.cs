@@ -16,6 +16,13 @@ namespace ExportMethod
         [STAThread]
         static int Main(string[] args)
         {
+            if (args.Length == 0)
+            {
+                string usage = "Usage: ExportMethod.exe <compound database connection string>";
+                Console.WriteLine(usage);
+                MessageBox.Show(usage, "Export");
+                return 1;
+            }
             MSGlobals.CurrentInstrument = CreateInstrument();
 
             using (SelectMSMethod dialog = new SelectMSMethod())

@@ -42,6 +42,8 @@ namespace MassSpectrometerClassLibrary
     {
         public MSDefinitions.LimitProperty MassValue { get; set; }
         public MSDefinitions.LimitProperty InterChannelDelay { get; set; }
+        public MSDefinitions.LimitProperty CollisionEnergy { get; set; }
+        public MSDefinitions.LimitProperty ConeVoltage { get; set; }
     }
 
     /// <summary>

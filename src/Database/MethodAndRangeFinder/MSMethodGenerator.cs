@@ -225,13 +225,13 @@ namespace MSMethodClassLibrary
 			String strFile = Path.GetFileName(strMethodFile);
 			SecureApp.SecuritySaveCallback Save = new SecureApp.SecuritySaveCallback(SaveHandler);
 				
-			if (SecureApp.RequestSave(15202, 3009, 3008, strMethodFile, strFile, Save, IntPtr.Zero, IntPtr.Zero))
+			if (msMethod != null && SecureApp.RequestSave(15202, 3009, 3008, strMethodFile, strFile, Save, IntPtr.Zero, IntPtr.Zero))
 			{
 				return true;
 			}
 			
 			sbStatusReport.AppendLine("\nUnable to proceed:");
-			sbStatusReport.AppendLine(msMethod.StatusReport);
+			sbStatusReport.AppendLine(msMethod != null ? msMethod.StatusReport : "");
 
 			return false;
 		}
@@ -368,7 +368,7 @@ namespace MSMethodClassLibrary
 						state |= (int)RANGE_STATE.MASS_MIN_PRODUCT_VALUE;
 					}
 
-					returnValue = config.MassValue.IsWithinRange(dr.AcquisitionDetails_CE);
+					returnValue = config.CollisionEnergy.IsWithinRange(dr.AcquisitionDetails_CE);
 					if (returnValue > 0)
 					{
 						state |= (int)RANGE_STATE.CE_MAX_VALUE;
@@ -378,7 +378,7 @@ namespace MSMethodClassLibrary
 						state |= (int)RANGE_STATE.CE_MIN_VALUE;
 					}
 
-					returnValue = config.MassValue.IsWithinRange(dr.AcquisitionDetails_CV);
+					returnValue = config.ConeVoltage.IsWithinRange(dr.AcquisitionDetails_CV);
 					if (returnValue > 0)
 					{
 						state |= (int)RANGE_STATE.CV_MAX_VALUE;
@@ -479,7 +479,7 @@ namespace MSMethodClassLibrary
                                 if (!msMethod.AddNewFunction(currentFS))
                                 {
                                     sbStatusReport.AppendFormat("\nError : Unable to add new Function\nTotal functions added[{0}]", msMethod.GetFunctionCount());
-                                    break;
+                                    return false;
                                 }
                                 else
                                 {

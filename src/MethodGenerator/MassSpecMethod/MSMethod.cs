@@ -37,7 +37,7 @@ namespace MSMethodClassLibrary
         public bool SaveMethodFile(string sFileName)
         {
             // Check that file name is acceptable
-            if(!System.IO.Path.HasExtension(sFileName) || System.IO.Path.GetExtension(sFileName).ToUpper().Equals("EXP"))
+            if(!System.IO.Path.HasExtension(sFileName) || !System.IO.Path.GetExtension(sFileName).ToUpper().Equals(".EXP"))
             {
                 sbStatusReport.AppendFormat( ResourceMgr.GetString("ErrorUnableToSaveMSMethodFile"));
                 sbStatusReport.AppendFormat(ResourceMgr.GetString("ErrorMSMethodFileHasWrongExtention"));

@@ -141,6 +141,7 @@ namespace MSMethodClassLibrary
 			// 
 			// openSaveMethodDialog
 			// 
+			this.openSaveMethodDialog.CheckFileExists = false;
 			this.openSaveMethodDialog.Filter = "MS Method|*.exp";
 			// 
 			// selectTemplate
@@ -333,7 +334,7 @@ namespace MSMethodClassLibrary
 			}
 			else if (GetTransMode() == CompoundDatabase.TransMode.NegativeMRM)
 			{
-				listOfIDs.Text = "300,301,302,303,304,305,306,307,308,309,310,301,311,312,313,314,315,316,317,318,319,320";
+				listOfIDs.Text = "300,301,302,303,304,305,306,307,308,309,310,311,312,313,314,315,316,317,318,319,320";
 			}
 		}
 
