@@ -568,8 +568,7 @@ namespace MSMethodClassLibrary
         /// <returns></returns>
         public static string GetExperimentName(IntPtr ptr)
         {
-            String str2 = Marshal.PtrToStringAnsi(GetExperimentszName(ptr));
-            return str2;
+            return Marshal.PtrToStringAnsi(GetExperimentszName(ptr));
         }
         #endregion
     }

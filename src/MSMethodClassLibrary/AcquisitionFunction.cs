@@ -582,9 +582,7 @@ namespace MSMethodClassLibrary
             System.IntPtr ftIns = CreateInstance(func);
             MassSpectrometerClassLibrary.MSDefinitions.FunctionType functionType = (MassSpectrometerClassLibrary.MSDefinitions.FunctionType)GetFunctionType(ftIns);
             DestroyInstance(ftIns);
-            ftIns = System.IntPtr.Zero;
-            AcquisitionFunction af = CreateFunction(methodExpIns, func, functionType);
-            return af;
+            return CreateFunction(methodExpIns, func, functionType);
         }
 
         /// <summary>

@@ -235,8 +235,6 @@ namespace MSMethodClassLibrary
             // During MRM creation: DeleteFunction #5 failed - DeleteFunction param #4 failed - Invalid Value. 
             // During SIR creation: DeleteFunction #6 failed - DeleteFunction param #4 failed - Invalid Value.
 
-            uint nSubMethCount = GetFunctionCount();
-
             // remove the other functions
             List<uint> functionsList = GetFunctions(transMode);
             foreach (uint mindex in functionsList)
