@@ -443,7 +443,7 @@ namespace MSMethodClassLibrary
 		private bool AddFunctionSections()
 		{
 			mapIonDetailsIDToFunctionSection.Clear();
-			List<int> lstIionDetailsIdsAdded = new List<int>();
+			List<int> lstAcquisitionDetailsIdsAdded = new List<int>();
 			bool replacedBaseMethod = false;
 
 			if (CheckDataset(compositeDataSet))
@@ -456,9 +456,9 @@ namespace MSMethodClassLibrary
 					if (MethodID == -1 || compRow.QuantitationDetails_MethodID == MethodID)
                     {
 
-                        if (IsOKToExport(compRow) && !lstIionDetailsIdsAdded.Contains(compRow.AcquisitionDetails_ID))
+                        if (IsOKToExport(compRow) && !lstAcquisitionDetailsIdsAdded.Contains(compRow.AcquisitionDetails_ID))
                         {
-                            lstIionDetailsIdsAdded.Add(compRow.AcquisitionDetails_ID);
+                            lstAcquisitionDetailsIdsAdded.Add(compRow.AcquisitionDetails_ID);
                             AcquisitionFunction currentFS = null;
                             if (mapIonDetailsIDToFunctionSection.ContainsKey(compRow.QuantitationDetails_IonDetailsID))
                             {
