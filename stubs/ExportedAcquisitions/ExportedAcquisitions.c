@@ -1,9 +1,9 @@
 /*
  * Stand-in for MassLynx's native acquisition engine, ExportedAcquisitions.dll, and for MMMessageBoxSetEnabled of
  * MSInstrument.dll. The host's DLLs are not here and are not rebuilt: this holds an experiment of functions and
- * channels in memory, and reads and saves it as a plain text method file of its own format, so that the library's
- * method jobs run on Linux under Mono. MSMethodClassLibrary.dll.config (Mono's dllmap) maps both DLL names and the
- * MSVC entry points that the jobs reach to these functions. On Windows the real DLLs are used.
+ * channels in memory, and reads and saves it as a plain text method file of its own format, so that the library
+ * reads, generates and saves methods on Linux under Mono. MSMethodClassLibrary.dll.config (Mono's dllmap) maps both DLL
+ * names and the MSVC entry points that the library calls to these functions. On Windows the real DLLs are used.
  *
  * An exported function instance is the function itself, so CreateInstance hands back the function it is given.
  *
